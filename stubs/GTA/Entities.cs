@@ -4,9 +4,6 @@ using GTA.Math;
 
 namespace GTA
 {
-    /// <summary>
-    /// A model, named by its hash.
-    /// </summary>
     public struct Model
     {
         public Model(int hash)
@@ -17,9 +14,6 @@ namespace GTA
         public int Hash { get; }
     }
 
-    /// <summary>
-    /// Something that stands in the stand-in world.
-    /// </summary>
     public abstract class Entity
     {
         public Vector3 Position { get; set; }

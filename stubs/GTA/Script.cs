@@ -42,7 +42,7 @@ namespace GTA
     /// </summary>
     public class ScriptSettings
     {
-        private readonly Dictionary<string, string> _values = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, string> _values = new Dictionary<string, string>();
 
         /// <summary>
         /// A missing file holds no values.

@@ -1,9 +1,6 @@
 // Plain stand-in for ScriptHookVDotNet's GTA.Math.Vector3: only what the script, the start and the tests call.
 namespace GTA.Math
 {
-    /// <summary>
-    /// A point or a direction in the stand-in world.
-    /// </summary>
     public struct Vector3
     {
         public float X;
