@@ -25,11 +25,11 @@ namespace Example
                 Keys key = Keys.None;
                 if (words.Length == 5 && (words[0] == "door" || words[0] == "prop"))
                 {
-                    World.Props.Add(new Prop(int.Parse(words[1]), Point(words), words[0] == "door"));
+                    World.Props.Add(new Prop(int.Parse(words[1]), Point(words, 2), words[0] == "door"));
                 }
                 else if (words.Length == 5 && words[0] == "goto")
                 {
-                    Game.Player.Character.Position = Point(words);
+                    Game.Player.Character.Position = Point(words, 1);
                     Game.Player.Character.Heading = Number(words[4]);
                 }
                 else if (words.Length > 0 && !Enum.TryParse(words[0], true, out key))
@@ -42,11 +42,10 @@ namespace Example
         }
 
         /// <summary>
-        /// The point X Y Z: the last three words of door and prop, the first three of goto.
+        /// The point X Y Z from three words, the first at that index.
         /// </summary>
-        private static Vector3 Point(string[] words)
+        private static Vector3 Point(string[] words, int first)
         {
-            int first = words[0] == "goto" ? 1 : 2;
             return new Vector3(Number(words[first]), Number(words[first + 1]), Number(words[first + 2]));
         }
 

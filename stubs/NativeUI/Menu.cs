@@ -84,7 +84,10 @@ namespace NativeUI
 
         public void ProcessMenus()
         {
-            _menus.Where(menu => menu.Visible).ToList().ForEach(menu => menu.Process());
+            foreach (UIMenu menu in _menus.Where(m => m.Visible))
+            {
+                menu.Process();
+            }
         }
     }
 }
