@@ -143,9 +143,9 @@ namespace DoorLockScript
             if (prop == null) return false;
 
             int modelHash = prop.Model.Hash;
-            // The prop counts as a door only when this native returns true for its model hash; the
-            // position is not checked here.
-            return Function.Call<bool>(unchecked((Hash)0xC531EE8A1145A149), modelHash);
+            // The prop counts as a door only when the game's door system finds a door of its model
+            // at its position.
+            return Function.Call<bool>(unchecked((Hash)0x589F80B325CC82C5), prop.Position.X, prop.Position.Y, prop.Position.Z, modelHash, new OutputArgument());
         }
 
         private void AddLockToDoor(GTA.Prop door)

@@ -15,10 +15,17 @@ namespace GTA.Native
         TASK_PLAY_ANIM = 0xEA47FE3719165B94,
         CLEAR_PED_TASKS_IMMEDIATELY = 0xAAA34F8A7CB32098,
         ADD_TEXT_COMPONENT_SUBSTRING_PLAYER_NAME = 0x6C188BE134E074AA,
-        IS_DOOR_CLOSED = 0xC531EE8A1145A149,
+        DOOR_SYSTEM_FIND_EXISTING_DOOR = 0x589F80B325CC82C5,
         SET_STATE_OF_CLOSEST_DOOR_OF_TYPE = 0x9B12F9A24FABEDB0,
         BEGIN_TEXT_COMMAND_DISPLAY_HELP = 0x8509B634FBE7DA11,
         END_TEXT_COMMAND_DISPLAY_HELP = 0x238FFE5C7B0498A6,
+    }
+
+    /// <summary>
+    /// Where a native writes a result; the stand-in writes none.
+    /// </summary>
+    public class OutputArgument
+    {
     }
 
     public static class Function
@@ -40,9 +47,9 @@ namespace GTA.Native
         {
             switch (hash)
             {
-                case Hash.IS_DOOR_CLOSED:
-                    // Doors stay closed here: true when a door of that model stands in the world.
-                    return World.Props.Any(p => p.IsDoor && p.Model.Hash == (int)arguments[0]);
+                case Hash.DOOR_SYSTEM_FIND_EXISTING_DOOR:
+                    var at = new Vector3((float)arguments[0], (float)arguments[1], (float)arguments[2]);
+                    return World.Props.Any(p => p.IsDoor && p.Model.Hash == (int)arguments[3] && p.Position.DistanceTo(at) < 0.1f);
                 case Hash.SET_STATE_OF_CLOSEST_DOOR_OF_TYPE:
                     var point = new Vector3((float)arguments[1], (float)arguments[2], (float)arguments[3]);
                     bool locked = (int)arguments[4] != 0;
