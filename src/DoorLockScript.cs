@@ -121,9 +121,8 @@ namespace DoorLockScript
             // The search sphere is centred 1 unit ahead with a radius of 1. It therefore reaches
             // from the player's position to 2 units in front, and the first door returned wins.
             Vector3 forwardPos = playerPos + Game.Player.Character.ForwardVector * DoorScanRange;
-            float radius = DoorScanRange;
 
-            Prop[] props = World.GetNearbyProps(forwardPos, radius);
+            Prop[] props = World.GetNearbyProps(forwardPos, DoorScanRange);
 
             foreach (var prop in props)
             {
@@ -142,10 +141,9 @@ namespace DoorLockScript
         {
             if (prop == null) return false;
 
-            int modelHash = prop.Model.Hash;
             // The prop counts as a door only when the game's door system finds a door of its model
             // at its position.
-            return Function.Call<bool>(unchecked((Hash)0x589F80B325CC82C5), prop.Position.X, prop.Position.Y, prop.Position.Z, modelHash, new OutputArgument());
+            return Function.Call<bool>(unchecked((Hash)0x589F80B325CC82C5), prop.Position.X, prop.Position.Y, prop.Position.Z, prop.Model.Hash, new OutputArgument());
         }
 
         private void AddLockToDoor(GTA.Prop door)
